@@ -52,7 +52,8 @@ namespace AdvancedHud.Example
 					Join(plugin, words);
 					break;
 				case "say":
-					ServerClient speaker = plugin.Clients.Find(c => c.ClientNum == int.Parse(words[1]));
+					int speakerNum = int.Parse(words[1]);
+					ServerClient speaker = plugin.Clients.Find(c => c.ClientNum == speakerNum);
 					if(speaker == null)
 						throw new ArgumentException("no player " + words[1]);
 					Console.WriteLine(plugin.OnSay(string.Join(" ", words, 2, words.Length - 2), speaker, false));

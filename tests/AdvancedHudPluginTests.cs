@@ -44,10 +44,15 @@ namespace AdvancedHud.Tests
 			return client;
 		}
 
-		// The values of the huds shown to a slot, in the order they were made
+		// The huds shown to a slot, in the order they were made
+		private static List<HudElem> Huds(AdvancedHudPlugin plugin, int slot)
+		{
+			return plugin.HudElems.FindAll(h => h.ShowToEnt == slot);
+		}
+
 		private static float[] Values(AdvancedHudPlugin plugin, int slot)
 		{
-			return plugin.HudElems.FindAll(h => h.ShowToEnt == slot).ConvertAll(h => h.Value).ToArray();
+			return Huds(plugin, slot).ConvertAll(h => h.Value).ToArray();
 		}
 
 		[Fact]
@@ -82,7 +87,7 @@ namespace AdvancedHud.Tests
 			int[,] looks = { { 255, 0, 0, 0, 15 }, { 0, 255, 0, 0, 30 }, { 0, 255, 0, 15, 15 }, { 0, 255, 255, 15, 30 } };
 			for(int slot=0; slot<18; slot++)
 			{
-				List<HudElem> huds = plugin.HudElems.FindAll(h => h.ShowToEnt == slot);
+				List<HudElem> huds = Huds(plugin, slot);
 				Assert.Equal(4, huds.Count);
 				for(int i=0; i<4; i++)
 				{
@@ -165,7 +170,7 @@ namespace AdvancedHud.Tests
 		{
 			AdvancedHudPlugin plugin = WithHuds();
 			ServerClient client = Join(plugin, 5, Teams.Axis, true, ConnectionStates.CS_ACTIVE);
-			Func<int, List<byte>> alphas = slot => plugin.HudElems.FindAll(h => h.ShowToEnt == slot).ConvertAll(h => h.Color.A);
+			Func<int, List<byte>> alphas = slot => Huds(plugin, slot).ConvertAll(h => h.Color.A);
 
 			Assert.Equal(ChatType.CHAT_NONE, plugin.OnSay("!ahud", client, false));
 			Assert.Equal(new byte[] { 0, 0, 0, 0 }, alphas(5));
