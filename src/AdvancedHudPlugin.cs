@@ -36,9 +36,10 @@ namespace AdvancedHud
 
 		public override ChatType OnSay(string Message, ServerClient Client, bool Teamchat) {
 			if(Message == "!ahud") {
-				// This throws KeyNotFoundException before CreateHuds has run at least once, for
-				// example a command typed during the first frames after the plugin loads.
-				int[] huds = HudList[Client.ClientNum];
+				// Before CreateHuds has run at least once there are no huds to hide or show
+				int[] huds;
+				if(!HudList.TryGetValue(Client.ClientNum, out huds))
+					return ChatType.CHAT_NONE;
 				// The first hud's alpha stands for the state of all four: if it is 0 they are all
 				// shown again, otherwise they are all hidden.
 				bool fade = (GetHudElement(huds[0]).Color.A == 0);

@@ -168,6 +168,9 @@ namespace AdvancedHud.Tests
 		[Fact]
 		public void AhudHidesAndShowsTheCallersHuds()
 		{
+			// before the huds are made there is nothing to toggle
+			Assert.Equal(ChatType.CHAT_NONE, Running().OnSay("!ahud", new ServerClient(), false));
+
 			AdvancedHudPlugin plugin = WithHuds();
 			ServerClient client = Join(plugin, 5, Teams.Axis, true, ConnectionStates.CS_ACTIVE);
 			Func<int, List<byte>> alphas = slot => Huds(plugin, slot).ConvertAll(h => h.Color.A);
