@@ -56,7 +56,7 @@ namespace AdvancedHud
 		private void CreateHuds()
 		{
 			// loop over all the client pointers NOT the actual clients
-			for(int q=0; q<18; q++)
+			for(int clientNum=0; clientNum<18; clientNum++)
 			{
 				// hudcount is the amount of huds per player
 				const int hudcount = 4;
@@ -70,7 +70,7 @@ namespace AdvancedHud
 					//text hud
 					hud.Type = HudElementTypes.HUDELEM_TEXT;
 					//apply the hud to the server client pointer
-					hud.ShowToEnt = q;
+					hud.ShowToEnt = clientNum;
                     hud.HideInMenu = true;
 					//set font scale to 1.5
 					hud.FontScale = 1.5f;
@@ -125,10 +125,10 @@ namespace AdvancedHud
 
 				// The indexer overwrites the old array when a map is rebuilt, so a slot never
 				// holds two arrays.
-				if(HudList.ContainsKey(q))
-					HudList[q] = huds;
+				if(HudList.ContainsKey(clientNum))
+					HudList[clientNum] = huds;
 				else
-					HudList.Add(q, huds);
+					HudList.Add(clientNum, huds);
 			}
 		}
 
