@@ -146,8 +146,8 @@ namespace AdvancedHud
 					// create the hud when we can do it safely
 					if(WaitReady == 0)
 					{
-						// This runs exactly once per countdown: WaitReady then keeps falling below
-						// zero and never equals 0 again until OnMapChange resets it.
+						// This runs exactly once per countdown: on the next frame WaitReady falls
+						// to -1 and stays there until OnMapChange resets it.
 						CreateHuds();
 					}
 				}
